@@ -69,7 +69,7 @@ namespace WebDBUpdate2
         {
             get
             {
-                if (_dbType == TordarixDBType.Undefined)
+                if (_dbType == TordarixDBType.NONE)
                 {
                     _dbType = ReadDBType();
                 }
