@@ -69,7 +69,7 @@ namespace WebDBUpdate2
 
                     try
                     {
-                        while (bytesRead > 0)
+                        while (bytesRead > 0 && !isAbortCalled)
                         {
                             fileStream.Write(buffer, 0, bytesRead);
                             bytesRead = responseStream.Read(buffer, 0, bufferSize);
@@ -208,6 +208,9 @@ namespace WebDBUpdate2
         }
         public override string[] GetFileList(string directory)
         {
+            directory = directory.Replace("\\", "/");
+            if (directory.StartsWith("/"))
+                directory = directory.Substring(1);
             IAmazonS3 client;
             client = new AmazonS3Client(RegionEndpoint.APSouth1);
             S3DirectoryInfo dirInfo = new S3DirectoryInfo(client, _bucketName, directory);
@@ -215,7 +218,7 @@ namespace WebDBUpdate2
                 string allFiles = "";
                 foreach(S3FileInfo s3Object in objects)
             {
-                allFiles = allFiles + ", " + s3Object.Name;
+                allFiles = allFiles + "\r\n" + s3Object.Name;
             }
             return allFiles.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
         }

@@ -11,15 +11,15 @@ namespace WebDBUpdate2
 	/// Client that sends its requests through WebRequest, addressing every remote path as host,
 	/// then the optional root directory, then the given name.
 	/// </summary>
-	public class DownloaderHTTP : DownloaderBase
+	public class DownloaderFTP : DownloaderBase
 	{
 		#region Variable Declaration
 
 		private string host;
 		private string user;
 		private string pass;
-		private HttpWebRequest _HttpRequest;
-		private HttpWebResponse _HttpResponse;
+		private FtpWebRequest _HttpRequest;
+		private FtpWebResponse _HttpResponse;
 		private Stream _HttpStream;
 		/// <summary>
 		/// Size in bytes of each chunk read and written during transfers.
@@ -27,7 +27,7 @@ namespace WebDBUpdate2
 		private int bufferSize = 2048;
 		private string rootDirectory;
 		/// <summary>
-		/// Set only by Abort; none of the transfer loops here read it.
+		/// Set by Abort; the download loop stops when it is set.
 		/// </summary>
 		private bool isAbortCalled;
 
@@ -46,7 +46,7 @@ namespace WebDBUpdate2
 
 		#region Constructors
 
-		public DownloaderHTTP(string hostIP, string userName, string password)
+		public DownloaderFTP(string hostIP, string userName, string password)
 		{
 			host = hostIP;
 			user = userName;
@@ -57,7 +57,7 @@ namespace WebDBUpdate2
 			ActionTimeout = 60;
 		}
 
-		public DownloaderHTTP()
+		public DownloaderFTP()
 		{
 			// The parameterless constructor always starts on Mirror1; call LoadDownloaderSource to
 			// switch.
@@ -113,6 +113,7 @@ namespace WebDBUpdate2
 					if (details.Count >= 3)
 					{
 						host = Convert.ToString(details[0]);
+						HostInUse = host;
 						user = Convert.ToString(details[1]);
 						pass = Convert.ToString(details[2]);
 						// The root directory is taken only when the file has exactly four lines.
@@ -151,11 +152,11 @@ namespace WebDBUpdate2
 				{
 					// With rootDirectory "db" and remoteFile "a.zip", the address is host +
 					// "/db/a.zip".
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, remoteFile));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, remoteFile));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + remoteFile);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + remoteFile);
 				}
 
 				// Timeout covers waiting for the response. ReadWriteTimeout covers each stream
@@ -165,9 +166,9 @@ namespace WebDBUpdate2
 
 				_HttpRequest.Credentials = new NetworkCredential(user, pass);
 				_HttpRequest.KeepAlive = true;
-				_HttpRequest.Method = "GET";
+				_HttpRequest.Method = "RETR";
 
-				_HttpResponse = (HttpWebResponse)_HttpRequest.GetResponse();
+				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
 				_HttpStream = _HttpResponse.GetResponseStream();
 				if (_HttpStream.CanTimeout)
 				{
@@ -185,7 +186,7 @@ namespace WebDBUpdate2
 				long localFileSize = 0L;
 				try
 				{
-					while (bytesRead > 0)
+					while (bytesRead > 0 && !isAbortCalled)
 					{
 						fileStream.Write(byteBuffer, 0, bytesRead);
 						bytesRead = _HttpStream.Read(byteBuffer, 0, bufferSize);
@@ -219,11 +220,11 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, remoteFile));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, remoteFile));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + remoteFile);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + remoteFile);
 				}
 
 				_HttpRequest.Timeout = ResponseTimeout * 1000;
@@ -274,17 +275,17 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, deleteFile));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, deleteFile));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + deleteFile);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + deleteFile);
 				}
 
 				_HttpRequest.Credentials = new NetworkCredential(user, pass);
 				_HttpRequest.KeepAlive = true;
 				_HttpRequest.Method = "DELE";
-				_HttpResponse = (HttpWebResponse)_HttpRequest.GetResponse();
+				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
 				_HttpResponse.Close();
 				_HttpRequest = null;
 			}
@@ -295,7 +296,7 @@ namespace WebDBUpdate2
 		}
 
 		/// <summary>
-		/// Only the source path is placed in the request; newFileName is not sent with it.
+		/// The source path is placed in the request and newFileName is sent as its new name.
 		/// </summary>
 		public override void Rename(string currentFileNameAndPath, string newFileName)
 		{
@@ -303,17 +304,18 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, currentFileNameAndPath));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, currentFileNameAndPath));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + currentFileNameAndPath);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + currentFileNameAndPath);
 				}
 
 				_HttpRequest.Credentials = new NetworkCredential(user, pass);
 				_HttpRequest.KeepAlive = true;
 				_HttpRequest.Method = "RENAME";
-				_HttpResponse = (HttpWebResponse)_HttpRequest.GetResponse();
+				_HttpRequest.RenameTo = newFileName;
+				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
 				_HttpResponse.Close();
 				_HttpRequest = null;
 			}
@@ -329,17 +331,17 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, newDirectory));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, newDirectory));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + newDirectory);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + newDirectory);
 				}
 
 				_HttpRequest.Credentials = new NetworkCredential(user, pass);
 				_HttpRequest.KeepAlive = true;
 				_HttpRequest.Method = "MKD";
-				_HttpResponse = (HttpWebResponse)_HttpRequest.GetResponse();
+				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
 				_HttpResponse.Close();
 				_HttpRequest = null;
 			}
@@ -358,17 +360,17 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + fileName);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + fileName);
 				}
 
 				_HttpRequest.Credentials = new NetworkCredential(user, pass);
 				_HttpRequest.KeepAlive = true;
 				_HttpRequest.Method = "MDTM";
-				_HttpResponse = (HttpWebResponse)_HttpRequest.GetResponse();
+				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
 
 				return _HttpResponse.LastModified;
 			}
@@ -389,17 +391,17 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + fileName);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + fileName);
 				}
 
 				_HttpRequest.Credentials = new NetworkCredential(user, pass);
 				_HttpRequest.KeepAlive = true;
 				_HttpRequest.Method = "SIZE";
-				_HttpResponse = (HttpWebResponse)_HttpRequest.GetResponse();
+				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
 
 				size = _HttpResponse.ContentLength;
 
@@ -423,17 +425,17 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + fileName);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + fileName);
 				}
 
 				_HttpRequest.Credentials = new NetworkCredential(user, pass);
 				_HttpRequest.KeepAlive = true;
 				_HttpRequest.Method = "SIZE";
-				_HttpResponse = (HttpWebResponse)_HttpRequest.GetResponse();
+				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
 
 				_HttpStream = _HttpResponse.GetResponseStream();
 
@@ -469,17 +471,17 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + directory);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + directory);
 				}
 
 				_HttpRequest.Credentials = new NetworkCredential(user, pass);
 				_HttpRequest.KeepAlive = true;
 				_HttpRequest.Method = "NLST";
-				_HttpResponse = (HttpWebResponse)_HttpRequest.GetResponse();
+				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
 
 				_HttpStream = _HttpResponse.GetResponseStream();
 
@@ -524,17 +526,17 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + directory);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + directory);
 				}
 
 				_HttpRequest.Credentials = new NetworkCredential(user, pass);
 				_HttpRequest.KeepAlive = true;
 				_HttpRequest.Method = "LIST";
-				_HttpResponse = (HttpWebResponse)_HttpRequest.GetResponse();
+				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
 
 				_HttpStream = _HttpResponse.GetResponseStream();
 
@@ -579,16 +581,16 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
 				}
 				else
 				{
-					_HttpRequest = (HttpWebRequest)WebRequest.Create(host + "/" + directory);
+					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + directory);
 				}
 
 				_HttpRequest.Method = "NLST";
 				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				HttpWebResponse ftpResponse = (HttpWebResponse)_HttpRequest.GetResponse();
+				FtpWebResponse ftpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
 				StreamReader streamReader = new StreamReader(ftpResponse.GetResponseStream());
 				// Unlike the two directory-list methods, this splits on CRLF and drops empty
 				// entries, so there is no trailing blank.
@@ -606,7 +608,7 @@ namespace WebDBUpdate2
 		}
 
 		/// <summary>
-		/// Only records the request; a transfer already running is not stopped by this method.
+		/// A download that is running stops after the chunk it is writing.
 		/// </summary>
 		public override void Abort()
 		{
