@@ -37,6 +37,21 @@ namespace WebDBUpdate2.Tests
             }
         }
 
+        [Theory]
+        [InlineData(DownloaderBase.DownloadSource.IniFile)]
+        [InlineData(DownloaderBase.DownloadSource.Mirror3)]
+        public void AbortStopsADownloadThatIsRunning(DownloaderBase.DownloadSource source)
+        {
+            DownloaderBase downloader = DownloadFactory.GetDownloader(source);
+            downloader.DownloadProgress += (sender, e) => downloader.Abort();
+            string remoteFile = AppContext.RemoteDBUpdatesPath + "\\DBUpdate_046.sql";
+            string localFile = Path.Combine(TestEnvironment.Root, source + "_aborted.sql");
+
+            downloader.Download(remoteFile, localFile, true);
+
+            Assert.InRange(new FileInfo(localFile).Length, 1, downloader.GetFileSize(remoteFile) - 1);
+        }
+
         [Fact]
         public void TheFtpMirrorUploadsRenamesAndDeletes()
         {

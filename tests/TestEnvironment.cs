@@ -1,3 +1,4 @@
+using System.Data.SqlClient;
 using System.IO;
 using Xunit;
 
@@ -28,6 +29,16 @@ namespace WebDBUpdate2.Tests
 
         public static void Init()
         {
+        }
+
+        public static void ExecuteOnWebDatabase(string sql)
+        {
+            using (var connection = new SqlConnection(AppContext.WebConnectionString))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
         }
     }
 }

@@ -13,16 +13,6 @@ namespace WebDBUpdate2.Tests
             TestEnvironment.Init();
         }
 
-        public static void ExecuteOnWebDatabase(string sql)
-        {
-            using (var connection = new SqlConnection(AppContext.WebConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
-        }
-
         [Fact]
         public void WebVersionIsReadFromWebInfo()
         {
@@ -38,7 +28,7 @@ namespace WebDBUpdate2.Tests
         public void AMissingWebInfoTableGivesNoVersion()
         {
             var dataAccess = new WebVersionUpdateDataAccess();
-            ExecuteOnWebDatabase("ALTER TABLE Web_Info RENAME TO Web_Info_Hidden");
+            TestEnvironment.ExecuteOnWebDatabase("ALTER TABLE Web_Info RENAME TO Web_Info_Hidden");
             try
             {
                 Assert.False(dataAccess.IsWebInfoTableExists());
@@ -47,7 +37,7 @@ namespace WebDBUpdate2.Tests
             }
             finally
             {
-                ExecuteOnWebDatabase("ALTER TABLE Web_Info_Hidden RENAME TO Web_Info");
+                TestEnvironment.ExecuteOnWebDatabase("ALTER TABLE Web_Info_Hidden RENAME TO Web_Info");
             }
         }
 

@@ -36,7 +36,7 @@ namespace WebDBUpdate2.Tests
                 Assert.False(Find<PictureBox>(window, "picAlert").Visible);
             }
 
-            WebDatabaseTests.ExecuteOnWebDatabase("UPDATE Web_Info SET WebCP = 44");
+            TestEnvironment.ExecuteOnWebDatabase("UPDATE Web_Info SET WebCP = 44");
             try
             {
                 using (var window = ShowWindow())
@@ -47,7 +47,7 @@ namespace WebDBUpdate2.Tests
             }
             finally
             {
-                WebDatabaseTests.ExecuteOnWebDatabase("UPDATE Web_Info SET WebCP = 45");
+                TestEnvironment.ExecuteOnWebDatabase("UPDATE Web_Info SET WebCP = 45");
             }
         }
 
