@@ -85,6 +85,7 @@ namespace WebDBUpdate2
             // 
             // picAlert
             // 
+            this.picAlert.Image = global::WebDBUpdate2.Properties.Resources.Alert;
             this.picAlert.Location = new System.Drawing.Point(12, 60);
             this.picAlert.Name = "picAlert";
             this.picAlert.Size = new System.Drawing.Size(16, 16);

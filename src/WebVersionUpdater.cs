@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Data;
 using System.IO;
 using System.Windows.Forms;
-using WebDBUpdate2.Properties;
 using WebDBUpdate2.SQL;
 
 namespace WebDBUpdate2
@@ -23,7 +22,6 @@ namespace WebDBUpdate2
         public WebVersionUpdater()
         {
             InitializeComponent();
-            picAlert.Image = Resources.Alert;
             cmbMirror.Items.AddRange(Enum.GetNames(typeof(DownloadSource)));
         }
 
