@@ -26,7 +26,7 @@ listening 5432 || service postgresql start
 wait_for 5432
 [ "$(psql_admin "SELECT 1 FROM pg_roles WHERE rolname = 'veldebex'")" = 1 ] || psql_admin "CREATE ROLE veldebex LOGIN PASSWORD 'veldebex'"
 [ "$(psql_admin "SELECT 1 FROM pg_database WHERE datname = 'veldebex'")" = 1 ] || psql_admin "CREATE DATABASE veldebex OWNER veldebex"
-PGPASSWORD=veldebex psql -h 127.0.0.1 -U veldebex -d veldebex -q -f src/SQL/packdef_postgresql.sql
+PGPASSWORD=veldebex PGOPTIONS=--client-min-messages=warning psql -h 127.0.0.1 -U veldebex -d veldebex -q -f src/SQL/packdef_postgresql.sql
 
 [ -e /tmp/.X11-unix/X99 ] || { nohup Xvfb :99 -screen 0 1024x768x24 >/tmp/xvfb.log 2>&1 & sleep 1; }
 
