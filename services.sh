@@ -38,7 +38,8 @@ for n in 46 47; do
     file="$MIRROR/WebUpdates/DBUpdates/DBUpdate_0$n.sql"
     [ -e "$file" ] || { seq -f "-- Web database update $n, line %g" 1 150; echo "UPDATE Web_Info SET WebCP = $n, WebVersion = '4.$n.0';"; } > "$file"
 done
-listening 2121 || nohup /usr/bin/python3 stubs/ftp_server.py 2121 "$MIRROR" webupdate webupdate >/tmp/ftp_server.log 2>&1 &
+# pyftpdlib reads its own working folder at each CWD, so it runs in the mirror's.
+listening 2121 || (cd "$MIRROR" && exec nohup /usr/bin/python3 "$OLDPWD/stubs/ftp_server.py" 2121 "$MIRROR" webupdate webupdate >/tmp/ftp_server.log 2>&1) &
 
 if ! listening 5005; then
     nohup moto_server -H 127.0.0.1 -p 5005 >/tmp/moto_server.log 2>&1 &
