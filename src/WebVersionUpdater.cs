@@ -139,10 +139,15 @@ namespace WebDBUpdate2
         {
             btnDownload.Enabled = true;
             btnCancel.Enabled = false;
+            if (e.Error != null)
+            {
+                // Logged as the worker raised it, with the worker's stack trace.
+                Logger.LogError(e.Error);
+                Program.ShowException("Unable to download the database updates.", e.Error);
+                return;
+            }
             try
             {
-                if (e.Error != null)
-                    throw e.Error;
                 lblDownloadResult.Text = e.Cancelled
                     ? "Download cancelled."
                     : string.Format("{0} file(s) downloaded to {1}", e.Result, AppContext.DownloadedDBUpdatesPath);
@@ -153,7 +158,7 @@ namespace WebDBUpdate2
             catch (Exception ex)
             {
                 Logger.LogError(ex);
-                Program.ShowException("Unable to download the database updates.", ex);
+                Program.ShowException("Unable to read the web database's version.", ex);
             }
         }
     }
