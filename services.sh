@@ -28,7 +28,12 @@ wait_for 5432
 [ "$(psql_admin "SELECT 1 FROM pg_database WHERE datname = 'veldebex'")" = 1 ] || psql_admin "CREATE DATABASE veldebex OWNER veldebex"
 PGPASSWORD=veldebex PGOPTIONS=--client-min-messages=warning psql -h 127.0.0.1 -U veldebex -d veldebex -q -f src/SQL/packdef_postgresql.sql
 
-[ -e /tmp/.X11-unix/X99 ] || { nohup Xvfb :99 -screen 0 1024x768x24 >/tmp/xvfb.log 2>&1 & sleep 1; }
+# A socket or lock left by an Xvfb that no longer runs would stop a new one, so they go first.
+if ! python3 -c "import socket; socket.socket(socket.AF_UNIX).connect('/tmp/.X11-unix/X99')" 2>/dev/null; then
+    rm -f /tmp/.X99-lock /tmp/.X11-unix/X99
+    nohup Xvfb :99 -screen 0 1024x768x24 >/tmp/xvfb.log 2>&1 &
+    for i in $(seq 1 100); do [ -S /tmp/.X11-unix/X99 ] && break; sleep 0.2; done
+fi
 
 listening 14330 || nohup python3 stubs/tds_server.py 14330 TordarixWeb src/SQL/web_info.sql >/tmp/tds_server.log 2>&1 &
 
