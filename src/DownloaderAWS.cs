@@ -87,9 +87,11 @@ namespace WebDBUpdate2
                     {
                         throw;
                     }
-
-                    fileStream.Close();
-                    responseStream.Close();
+                    finally
+                    {
+                        fileStream.Close();
+                        responseStream.Close();
+                    }
                     objRequest = null;
                 }
             }
@@ -122,8 +124,8 @@ namespace WebDBUpdate2
                         BucketName = _bucketName,
                         Key = fileName
                     };
-                    S3DirectoryInfo dirInfo = new S3DirectoryInfo(client, _bucketName);
-                    DateTime? ret = dirInfo.LastWriteTime;
+                    S3FileInfo fileInfo = new S3FileInfo(client, _bucketName, fileName);
+                    DateTime? ret = fileInfo.LastWriteTime;
                     return ret;
                 }
             }
@@ -211,8 +213,8 @@ namespace WebDBUpdate2
             directory = directory.Replace("\\", "/");
             if (directory.StartsWith("/"))
                 directory = directory.Substring(1);
-            IAmazonS3 client;
-            client = new AmazonS3Client(RegionEndpoint.APSouth1);
+            using (IAmazonS3 client = new AmazonS3Client(GetAWSConfig()))
+            {
             S3DirectoryInfo dirInfo = new S3DirectoryInfo(client, _bucketName, directory);
                 S3FileInfo[] objects = dirInfo.GetFiles();
                 string allFiles = "";
@@ -221,6 +223,7 @@ namespace WebDBUpdate2
                 allFiles = allFiles + "\r\n" + s3Object.Name;
             }
             return allFiles.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            }
         }
         
 

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using Amazon.S3;
+using Amazon.S3.Model;
 using Xunit;
 
 namespace WebDBUpdate2.Tests
@@ -74,6 +76,26 @@ namespace WebDBUpdate2.Tests
         }
 
         [Fact]
+        public void TheS3MirrorDatesAFileByItsOwnLastWrite()
+        {
+            var aws = (DownloaderAWS)DownloadFactory.GetDownloader(DownloaderBase.DownloadSource.Mirror3);
+            string file = "WebUpdates/DBUpdates/DBUpdate_046.sql";
+            string newerFile = "WebUpdates/Test_" + Guid.NewGuid().ToString("N") + ".txt";
+            using (IAmazonS3 client = new AmazonS3Client(aws.GetAWSConfig()))
+            {
+                client.PutObject(new PutObjectRequest { BucketName = "tordarix", Key = newerFile, ContentBody = "newer" });
+                try
+                {
+                    Assert.Equal(client.GetObjectMetadata("tordarix", file).LastModified, aws.GetFileCreatedDateTime(file));
+                }
+                finally
+                {
+                    client.DeleteObject("tordarix", newerFile);
+                }
+            }
+        }
+
+        [Fact]
         public void HoftpIniNeedsThreeLinesAndTakesAFourthAsTheRootDirectory()
         {
             string original = File.ReadAllText(IniPath);
@@ -102,6 +124,7 @@ namespace WebDBUpdate2.Tests
             try
             {
                 Assert.Contains("minimum 4", Assert.Throws<Exception>(() => aws.GetAWSConfig()).Message);
+                Assert.Contains("minimum 4", Assert.Throws<Exception>(() => aws.GetFileList(AppContext.RemoteDBUpdatesPath)).Message);
 
                 AppContext.AppSettings.Settings["ProxyConfig"].Value = "proxy.example,8080,user,secret";
                 var config = aws.GetAWSConfig();
