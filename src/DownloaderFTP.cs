@@ -203,9 +203,12 @@ namespace WebDBUpdate2
 				{
 					throw;
 				}
-				fileStream.Close();
-				_HttpStream.Close();
-				_HttpResponse.Close();
+				finally
+				{
+					fileStream.Close();
+					_HttpStream.Close();
+					_HttpResponse.Close();
+				}
 				_HttpRequest = null;
 			}
 			catch (Exception ex)
@@ -258,8 +261,14 @@ namespace WebDBUpdate2
 				{
 					throw;
 				}
-				fileStream.Close();
-				_HttpStream.Close();
+				finally
+				{
+					fileStream.Close();
+					_HttpStream.Close();
+				}
+				// The server's reply to STOR comes once the body is closed; an error there throws.
+				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
+				_HttpResponse.Close();
 
 				_HttpRequest = null;
 			}
@@ -371,8 +380,11 @@ namespace WebDBUpdate2
 				_HttpRequest.KeepAlive = true;
 				_HttpRequest.Method = "MDTM";
 				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
+				DateTime lastModified = _HttpResponse.LastModified;
+				_HttpResponse.Close();
+				_HttpRequest = null;
 
-				return _HttpResponse.LastModified;
+				return lastModified;
 			}
 			catch (Exception)
 			{
@@ -486,13 +498,14 @@ namespace WebDBUpdate2
 				_HttpStream = _HttpResponse.GetResponseStream();
 
 				StreamReader reader = new StreamReader(_HttpStream);
-				string result = null;
+				string result = string.Empty;
 				try
 				{
 					while (reader.Peek() != -1)
 					{
 						// Each line is followed by "|", so lines "a" and "b" become "a|b|" and
-						// split into { "a", "b", "" }. There is always a trailing empty element.
+						// split into { "a", "b", "" }. There is always a trailing empty element, and
+						// an empty listing gives { "" }.
 						result = result + reader.ReadLine() + "|";
 					}
 				}
@@ -541,7 +554,7 @@ namespace WebDBUpdate2
 				_HttpStream = _HttpResponse.GetResponseStream();
 
 				StreamReader reader = new StreamReader(_HttpStream);
-				string result = null;
+				string result = string.Empty;
 				try
 				{
 					while (reader.Peek() != -1)

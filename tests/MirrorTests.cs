@@ -73,6 +73,8 @@ namespace WebDBUpdate2.Tests
 
             ftp.Delete(directory + "/b.txt");
             Assert.Empty(ftp.GetFileList(directory));
+            Assert.Equal(new[] { "" }, ftp.DirectoryListSimple(directory));
+            Assert.Equal(new[] { "" }, ftp.DirectoryListDetailed(directory));
         }
 
         [Fact]
