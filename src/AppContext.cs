@@ -169,9 +169,9 @@ namespace WebDBUpdate2
                 }
                 return gType;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                throw new Exception("Unable to read VeldeBex.config.");
+                throw new Exception("Unable to read VeldeBex.config.", ex);
             }
         }
     }

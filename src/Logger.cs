@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 
 namespace WebDBUpdate2
 {
@@ -101,6 +102,7 @@ namespace WebDBUpdate2
 					catch (IOException ex)
 					{
 						string msg = string.Format("Error while writing to application log...\n\n{0}\n\n{1}", ex.Message, ex.StackTrace);
+						Program.ShowMessage(msg, MessageBoxIcon.Error);
 					}
 				}
 			}
