@@ -18,9 +18,9 @@ namespace WebDBUpdate2
 		private string host;
 		private string user;
 		private string pass;
-		private FtpWebRequest _HttpRequest;
-		private FtpWebResponse _HttpResponse;
-		private Stream _HttpStream;
+		private FtpWebRequest _FtpRequest;
+		private FtpWebResponse _FtpResponse;
+		private Stream _FtpStream;
 		/// <summary>
 		/// Size in bytes of each chunk read and written during transfers.
 		/// </summary>
@@ -152,34 +152,34 @@ namespace WebDBUpdate2
 				{
 					// With rootDirectory "db" and remoteFile "a.zip", the address is host +
 					// "/db/a.zip".
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, remoteFile));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, remoteFile));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + remoteFile);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + remoteFile);
 				}
 
 				// Timeout covers waiting for the response. ReadWriteTimeout covers each stream
 				// read or write.
-				_HttpRequest.Timeout = ResponseTimeout * 1000;
-				_HttpRequest.ReadWriteTimeout = ActionTimeout * 1000;
+				_FtpRequest.Timeout = ResponseTimeout * 1000;
+				_FtpRequest.ReadWriteTimeout = ActionTimeout * 1000;
 
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				_HttpRequest.KeepAlive = true;
-				_HttpRequest.Method = "RETR";
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				_FtpRequest.KeepAlive = true;
+				_FtpRequest.Method = "RETR";
 
-				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
-				_HttpStream = _HttpResponse.GetResponseStream();
-				if (_HttpStream.CanTimeout)
+				_FtpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
+				_FtpStream = _FtpResponse.GetResponseStream();
+				if (_FtpStream.CanTimeout)
 				{
 					// Also applies the action timeout to reads on the response stream itself,
 					// where the stream supports it.
-					_HttpStream.ReadTimeout = ActionTimeout * 1000;
+					_FtpStream.ReadTimeout = ActionTimeout * 1000;
 				}
 				FileStream fileStream = new FileStream(localFile, FileMode.Create);
 
 				byte[] byteBuffer = new byte[bufferSize];
-				int bytesRead = _HttpStream.Read(byteBuffer, 0, bufferSize);
+				int bytesRead = _FtpStream.Read(byteBuffer, 0, bufferSize);
 				// This value never changes during the loop, so every progress event carries the
 				// full remote size.
 				long remoteRemainingFileSize = remoteFileSize;
@@ -189,7 +189,7 @@ namespace WebDBUpdate2
 					while (bytesRead > 0 && !isAbortCalled)
 					{
 						fileStream.Write(byteBuffer, 0, bytesRead);
-						bytesRead = _HttpStream.Read(byteBuffer, 0, bufferSize);
+						bytesRead = _FtpStream.Read(byteBuffer, 0, bufferSize);
 						// One event is raised per chunk written, with the local length so far. The
 						// last event comes after the final write.
 						if (raiseProgress)
@@ -206,10 +206,10 @@ namespace WebDBUpdate2
 				finally
 				{
 					fileStream.Close();
-					_HttpStream.Close();
-					_HttpResponse.Close();
+					_FtpStream.Close();
+					_FtpResponse.Close();
 				}
-				_HttpRequest = null;
+				_FtpRequest = null;
 			}
 			catch (Exception ex)
 			{
@@ -223,26 +223,26 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, remoteFile));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, remoteFile));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + remoteFile);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + remoteFile);
 				}
 
-				_HttpRequest.Timeout = ResponseTimeout * 1000;
-				_HttpRequest.ReadWriteTimeout = ActionTimeout * 1000;
+				_FtpRequest.Timeout = ResponseTimeout * 1000;
+				_FtpRequest.ReadWriteTimeout = ActionTimeout * 1000;
 
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				_HttpRequest.KeepAlive = true;
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				_FtpRequest.KeepAlive = true;
 				// Uses the FTP store command name; the body is the local file sent in bufferSize
 				// chunks.
-				_HttpRequest.Method = "STOR";
-				_HttpStream = _HttpRequest.GetRequestStream();
+				_FtpRequest.Method = "STOR";
+				_FtpStream = _FtpRequest.GetRequestStream();
 
-				if (_HttpStream.CanTimeout)
+				if (_FtpStream.CanTimeout)
 				{
-					_HttpStream.WriteTimeout = ActionTimeout * 1000;
+					_FtpStream.WriteTimeout = ActionTimeout * 1000;
 				}
 
 				// The local file must already exist; FileMode.Open throws if it does not.
@@ -253,7 +253,7 @@ namespace WebDBUpdate2
 				{
 					while (bytesRead != 0)
 					{
-						_HttpStream.Write(byteBuffer, 0, bytesRead);
+						_FtpStream.Write(byteBuffer, 0, bytesRead);
 						bytesRead = fileStream.Read(byteBuffer, 0, bufferSize);
 					}
 				}
@@ -264,13 +264,13 @@ namespace WebDBUpdate2
 				finally
 				{
 					fileStream.Close();
-					_HttpStream.Close();
+					_FtpStream.Close();
 				}
 				// The server's reply to STOR comes once the body is closed; an error there throws.
-				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
-				_HttpResponse.Close();
+				_FtpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
+				_FtpResponse.Close();
 
-				_HttpRequest = null;
+				_FtpRequest = null;
 			}
 			catch (Exception)
 			{
@@ -284,19 +284,19 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, deleteFile));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, deleteFile));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + deleteFile);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + deleteFile);
 				}
 
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				_HttpRequest.KeepAlive = true;
-				_HttpRequest.Method = "DELE";
-				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
-				_HttpResponse.Close();
-				_HttpRequest = null;
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				_FtpRequest.KeepAlive = true;
+				_FtpRequest.Method = "DELE";
+				_FtpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
+				_FtpResponse.Close();
+				_FtpRequest = null;
 			}
 			catch (Exception)
 			{
@@ -313,20 +313,20 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, currentFileNameAndPath));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, currentFileNameAndPath));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + currentFileNameAndPath);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + currentFileNameAndPath);
 				}
 
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				_HttpRequest.KeepAlive = true;
-				_HttpRequest.Method = "RENAME";
-				_HttpRequest.RenameTo = newFileName;
-				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
-				_HttpResponse.Close();
-				_HttpRequest = null;
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				_FtpRequest.KeepAlive = true;
+				_FtpRequest.Method = "RENAME";
+				_FtpRequest.RenameTo = newFileName;
+				_FtpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
+				_FtpResponse.Close();
+				_FtpRequest = null;
 			}
 			catch (Exception)
 			{
@@ -340,19 +340,19 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, newDirectory));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, newDirectory));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + newDirectory);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + newDirectory);
 				}
 
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				_HttpRequest.KeepAlive = true;
-				_HttpRequest.Method = "MKD";
-				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
-				_HttpResponse.Close();
-				_HttpRequest = null;
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				_FtpRequest.KeepAlive = true;
+				_FtpRequest.Method = "MKD";
+				_FtpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
+				_FtpResponse.Close();
+				_FtpRequest = null;
 			}
 			catch (Exception)
 			{
@@ -369,20 +369,20 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + fileName);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + fileName);
 				}
 
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				_HttpRequest.KeepAlive = true;
-				_HttpRequest.Method = "MDTM";
-				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
-				DateTime lastModified = _HttpResponse.LastModified;
-				_HttpResponse.Close();
-				_HttpRequest = null;
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				_FtpRequest.KeepAlive = true;
+				_FtpRequest.Method = "MDTM";
+				_FtpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
+				DateTime lastModified = _FtpResponse.LastModified;
+				_FtpResponse.Close();
+				_FtpRequest = null;
 
 				return lastModified;
 			}
@@ -403,22 +403,22 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + fileName);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + fileName);
 				}
 
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				_HttpRequest.KeepAlive = true;
-				_HttpRequest.Method = "SIZE";
-				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				_FtpRequest.KeepAlive = true;
+				_FtpRequest.Method = "SIZE";
+				_FtpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
 
-				size = _HttpResponse.ContentLength;
+				size = _FtpResponse.ContentLength;
 
-				_HttpResponse.Close();
-				_HttpRequest = null;
+				_FtpResponse.Close();
+				_FtpRequest = null;
 			}
 			catch (Exception ex)
 			{
@@ -437,21 +437,21 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, fileName));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + fileName);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + fileName);
 				}
 
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				_HttpRequest.KeepAlive = true;
-				_HttpRequest.Method = "SIZE";
-				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				_FtpRequest.KeepAlive = true;
+				_FtpRequest.Method = "SIZE";
+				_FtpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
 
-				_HttpStream = _HttpResponse.GetResponseStream();
+				_FtpStream = _FtpResponse.GetResponseStream();
 
-				StreamReader _reply = new StreamReader(_HttpStream);
+				StreamReader _reply = new StreamReader(_FtpStream);
 				string size = null;
 				try
 				{
@@ -465,9 +465,9 @@ namespace WebDBUpdate2
 					throw;
 				}
 				_reply.Close();
-				_HttpStream.Close();
-				_HttpResponse.Close();
-				_HttpRequest = null;
+				_FtpStream.Close();
+				_FtpResponse.Close();
+				_FtpRequest = null;
 
 				return size;
 			}
@@ -483,21 +483,21 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + directory);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + directory);
 				}
 
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				_HttpRequest.KeepAlive = true;
-				_HttpRequest.Method = "NLST";
-				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				_FtpRequest.KeepAlive = true;
+				_FtpRequest.Method = "NLST";
+				_FtpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
 
-				_HttpStream = _HttpResponse.GetResponseStream();
+				_FtpStream = _FtpResponse.GetResponseStream();
 
-				StreamReader reader = new StreamReader(_HttpStream);
+				StreamReader reader = new StreamReader(_FtpStream);
 				string result = string.Empty;
 				try
 				{
@@ -514,9 +514,9 @@ namespace WebDBUpdate2
 					throw;
 				}
 				reader.Close();
-				_HttpStream.Close();
-				_HttpResponse.Close();
-				_HttpRequest = null;
+				_FtpStream.Close();
+				_FtpResponse.Close();
+				_FtpRequest = null;
 
 				try
 				{
@@ -539,21 +539,21 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + directory);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + directory);
 				}
 
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				_HttpRequest.KeepAlive = true;
-				_HttpRequest.Method = "LIST";
-				_HttpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				_FtpRequest.KeepAlive = true;
+				_FtpRequest.Method = "LIST";
+				_FtpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
 
-				_HttpStream = _HttpResponse.GetResponseStream();
+				_FtpStream = _FtpResponse.GetResponseStream();
 
-				StreamReader reader = new StreamReader(_HttpStream);
+				StreamReader reader = new StreamReader(_FtpStream);
 				string result = string.Empty;
 				try
 				{
@@ -567,9 +567,9 @@ namespace WebDBUpdate2
 					throw;
 				}
 				reader.Close();
-				_HttpStream.Close();
-				_HttpResponse.Close();
-				_HttpRequest = null;
+				_FtpStream.Close();
+				_FtpResponse.Close();
+				_FtpRequest = null;
 
 				try
 				{
@@ -594,16 +594,16 @@ namespace WebDBUpdate2
 			{
 				if (!string.IsNullOrEmpty(rootDirectory))
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(string.Format(host + "/{0}/{1}", rootDirectory, directory));
 				}
 				else
 				{
-					_HttpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + directory);
+					_FtpRequest = (FtpWebRequest)WebRequest.Create(host + "/" + directory);
 				}
 
-				_HttpRequest.Method = "NLST";
-				_HttpRequest.Credentials = new NetworkCredential(user, pass);
-				FtpWebResponse ftpResponse = (FtpWebResponse)_HttpRequest.GetResponse();
+				_FtpRequest.Method = "NLST";
+				_FtpRequest.Credentials = new NetworkCredential(user, pass);
+				FtpWebResponse ftpResponse = (FtpWebResponse)_FtpRequest.GetResponse();
 				StreamReader streamReader = new StreamReader(ftpResponse.GetResponseStream());
 				// Unlike the two directory-list methods, this splits on CRLF and drops empty
 				// entries, so there is no trailing blank.
