@@ -180,9 +180,6 @@ namespace WebDBUpdate2
 
 				byte[] byteBuffer = new byte[bufferSize];
 				int bytesRead = _FtpStream.Read(byteBuffer, 0, bufferSize);
-				// This value never changes during the loop, so every progress event carries the
-				// full remote size.
-				long remoteRemainingFileSize = remoteFileSize;
 				long localFileSize = 0L;
 				try
 				{
@@ -195,7 +192,7 @@ namespace WebDBUpdate2
 						if (raiseProgress)
 						{
 							localFileSize = fileStream.Length;
-							OnDownloadProgress(new ProgressEventArgs(remoteRemainingFileSize, localFileSize, remoteFile));
+							OnDownloadProgress(new ProgressEventArgs(remoteFileSize, localFileSize, remoteFile));
 						}
 					}
 				}
