@@ -125,8 +125,7 @@ namespace WebDBUpdate2
                         Key = fileName
                     };
                     S3FileInfo fileInfo = new S3FileInfo(client, _bucketName, fileName);
-                    DateTime? ret = fileInfo.LastWriteTime;
-                    return ret;
+                    return fileInfo.LastWriteTime;
                 }
             }
             catch (Exception)
@@ -174,7 +173,7 @@ namespace WebDBUpdate2
                         BucketName = _bucketName,
                         Key = fileName
                     };
-                    S3FileInfo fileInfo1 = new S3FileInfo(client, _bucketName, fileName);
+                    S3FileInfo fileInfo = new S3FileInfo(client, _bucketName, fileName);
                 }
             }
             catch (AmazonS3Exception amazonS3Exception)
@@ -235,7 +234,7 @@ namespace WebDBUpdate2
             {
                 var proxyConfig = AppContext.AppSettings.Settings["ProxyConfig"].Value;
                 string[] proxyElements = proxyConfig.Split(',');
-                if ((proxyElements.Length) < 4)
+                if (proxyElements.Length < 4)
                 {
                     throw new Exception("Proxy configuration should have minimum 4 comma separated elements as below."
                             + "\n\n<host/server>,<port>,<user>,<password>");
