@@ -190,15 +190,15 @@ namespace WebDBUpdate2
 				return true;
 			}
 
-			FileInfo oLogFIle = new FileInfo(_filePath);
+			FileInfo logFile = new FileInfo(_filePath);
 			// Over the limit, the current file is renamed with _PART1, _PART2 and so on, and
 			// writing continues in a new file with a fresh timestamp. That new name no longer
 			// carries _Error.
-			if (oLogFIle.Length > FILE_SIZE_LIMIT)
+			if (logFile.Length > FILE_SIZE_LIMIT)
 			{
-				string directoryPath = Path.GetFileNameWithoutExtension(_filePath);
-				var newFilePath = Path.Combine(Path.GetDirectoryName(_filePath), string.Concat(directoryPath, "_PART", _sequence++, ".log"));
-				oLogFIle.MoveTo(newFilePath);
+				string fileNameWithoutExtn = Path.GetFileNameWithoutExtension(_filePath);
+				var newFilePath = Path.Combine(Path.GetDirectoryName(_filePath), string.Concat(fileNameWithoutExtn, "_PART", _sequence++, ".log"));
+				logFile.MoveTo(newFilePath);
 
 				_fileName = "WebDBUpdater_" + DateTime.Now.ToString("ddMMMyyyy_HH_mm_ss") + ".log";
 				_filePath = Path.Combine(AppContext.ApplicationLogPath, _fileName);
