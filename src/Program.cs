@@ -156,8 +156,6 @@ namespace WebDBUpdate2
 
         static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
-            var exType = e.Exception.GetBaseException().GetType();
-
             ShowMessage("Application error!\n\n" + e.Exception.GetBaseException().Message, MessageBoxIcon.Error);
         }
 
@@ -220,10 +218,10 @@ namespace WebDBUpdate2
         {
             // On exit this kills every process named WebDBUpdate2, including this one, so nothing
             // after ApplicationExit in this process is guaranteed to run.
-            var misProcess = Process.GetProcessesByName("WebDBUpdate2");
-            if (misProcess.Count() > 0)
+            var processes = Process.GetProcessesByName("WebDBUpdate2");
+            if (processes.Count() > 0)
             {
-                foreach (var process in misProcess)
+                foreach (var process in processes)
                 {
                     process.Kill();
                 }
