@@ -151,23 +151,23 @@ namespace WebDBUpdate2
             try
             {
                 var dbType = CurrentConfiguration.AppSettings.Settings["DatabaseType"];
-                var gType = TordarixDBType.ORACLE;
+                var databaseType = TordarixDBType.ORACLE;
                 if (dbType != null)
                 {
                     if (dbType.Value.Equals("ORACLE", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        gType = TordarixDBType.ORACLE;
+                        databaseType = TordarixDBType.ORACLE;
                     }
                     else if (dbType.Value.Equals("POSTGRESQL", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        gType = TordarixDBType.POSTGRESQL;
+                        databaseType = TordarixDBType.POSTGRESQL;
                     }
                     else
                     {
                         throw new ApplicationException("Invalid Database Type");
                     }
                 }
-                return gType;
+                return databaseType;
             }
             catch (Exception ex)
             {
