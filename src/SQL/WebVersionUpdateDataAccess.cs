@@ -48,8 +48,7 @@ namespace WebDBUpdate2.SQL
             if (AppContext.DatabaseType == TordarixDBType.ORACLE)
             {
                 DbProviderFactory factory = DbProviderFactories.GetFactory(new OracleConnection(posConnectionString));
-                Database db = new GenericDatabase(posConnectionString, factory);
-                POSDB = db;
+                POSDB = new GenericDatabase(posConnectionString, factory);
             }
 
             if (AppContext.DatabaseType == TordarixDBType.POSTGRESQL)
@@ -58,8 +57,7 @@ namespace WebDBUpdate2.SQL
                 // Pooling is off for PostgreSQL, so each command opens a new physical connection.
                 pgb.Pooling = false;
                 DbProviderFactory factory = DbProviderFactories.GetFactory(new NpgsqlConnection(pgb.ConnectionString));
-                Database db = new GenericDatabase(pgb.ConnectionString, factory);
-                POSDB = db;
+                POSDB = new GenericDatabase(pgb.ConnectionString, factory);
             }
         }
 
